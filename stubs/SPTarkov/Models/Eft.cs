@@ -100,8 +100,4 @@ public record AdditionalHostilitySettings
   public HashSet<string>? Warn { get; set; }
 }
 
-public record ChancedEnemy
-{
-  public int? EnemyChance { get; set; }
-  public string? Role { get; set; }
-}
+public record ChancedEnemy;

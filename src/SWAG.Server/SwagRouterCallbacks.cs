@@ -20,7 +20,7 @@ public record SwagRaidConfigurationRequest : IRequestData
     public string? Time { get; init; }
 }
 
-[Injectable(InjectionType.Scoped, null, 2147483647)]
+[Injectable(InjectionType.Scoped, null, int.MaxValue)]
 public class SwagRouterCallbacks
 {
     private readonly ISptLogger<SwagRouterCallbacks> _logger;

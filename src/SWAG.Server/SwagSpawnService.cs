@@ -243,8 +243,8 @@ public class SwagSpawnService
             {
                 List<string> openZones = GetOpenZones(key, locationBase);
                 _savedLocationData[key] = new LocationBackupData(
-                        SwagReflection.CloneList(wavesList)!,
-                        SwagReflection.CloneList(bossList)!,
+                        SwagReflection.CloneList(wavesList),
+                        SwagReflection.CloneList(bossList),
                         openZones,
                         wavesProp?.PropertyType ?? wavesList.GetType(),
                         bossProp?.PropertyType ?? bossList.GetType());
@@ -621,7 +621,7 @@ public class SwagSpawnService
                         "BossLocationSpawn",
                         BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
                 Type? listType = bossProp?.PropertyType ?? typeof(List<object>);
-                IList newList = SwagReflection.CreateListInstance(listType)!;
+                IList newList = SwagReflection.CreateListInstance(listType);
                 newList.Add(wave);
                 SetListProperty(locationBase, "BossLocationSpawn", bossProp?.PropertyType, newList);
                 return true;
@@ -756,7 +756,7 @@ public class SwagSpawnService
             return supports ?? [];
 
         Type listType = supportsProp.PropertyType;
-        IList result = SwagReflection.CreateListInstance(listType)!;
+        IList result = SwagReflection.CreateListInstance(listType);
 
         if (supports == null || supports.Count == 0)
             return result;
@@ -1174,7 +1174,7 @@ public class SwagSpawnService
     private void SetListProperty(object target, string propertyName, Type? propertyType, IList source)
     {
         Type finalType = propertyType ?? source.GetType();
-        IList cloned = SwagReflection.CloneList(source, finalType)!;
+        IList cloned = SwagReflection.CloneList(source, finalType);
         SwagReflection.TrySetPropertyValue(target, propertyName, cloned);
     }
 
@@ -1190,7 +1190,7 @@ public class SwagSpawnService
         bool isNight = IsNightRaid(request);
         Dictionary<string, int> overrides = ReadIntMap(configRoot, isNight ? "NightMaxBotCap" : "MaxBotCap");
 
-        if (maxBotCapObj is System.Collections.IDictionary dict)
+        if (maxBotCapObj is IDictionary dict)
         {
             foreach ((string key, int value) in overrides)
                 dict[key] = value;

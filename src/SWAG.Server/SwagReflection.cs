@@ -67,8 +67,7 @@ public static class SwagReflection
 
     public static IList? GetListProperty(object target, params string[] names)
     {
-        var value = GetPropertyValue(target, names);
-        return value as IList;
+        return GetPropertyValue(target, names) as IList;
     }
 
     public static IList CloneList(IList source, Type? targetType = null)

@@ -678,8 +678,7 @@ public class SwagSpawnService
             }
         }
 
-        string[]? bossZone = boss.BossZone;
-        string? spawnZone = ResolveSpawnZone(bossZone, globalMap);
+        string? spawnZone = ResolveSpawnZone(boss.BossZone, globalMap);
 
         object? wave = CreateBossLocationSpawn();
         if (wave == null)
@@ -730,8 +729,7 @@ public class SwagSpawnService
         if (debugOutput)
         {
             _logger.Warning($"SWAG: Boss wave created - BossName={bossNameFinal}, BossEscortType={ResolveEscortType(boss.BossEscortType)}, Difficulty={bossDifficulty}");
-            PropertyInfo[] props = wave.GetType().GetProperties();
-            foreach (PropertyInfo prop in props)
+            foreach (PropertyInfo prop in wave.GetType().GetProperties())
             {
                 object? val = prop.GetValue(wave);
                 if (val == null)
@@ -774,8 +772,7 @@ public class SwagSpawnService
             SwagReflection.TrySetPropertyValue(element, "BossEscortType", ResolveEscortType(supportConfig.BossEscortType));
             SwagReflection.TrySetPropertyValue(element, "BossEscortDifficulty", new[] { escortDifficulty });
 
-            PropertyInfo? diffProp = element.GetType().GetProperty("BossEscortDifficulty");
-            object? diffVal = diffProp?.GetValue(element);
+            object? diffVal = element.GetType().GetProperty("BossEscortDifficulty")?.GetValue(element);
             if (debugOutput)
                 _logger.Warning($"SWAG: Support BossEscortDifficulty set = {diffVal != null}, type = {diffVal?.GetType().Name ?? "null"}");
 

@@ -1099,9 +1099,9 @@ public class SwagSpawnService
 
     private static void ShuffleAll(Dictionary<string, List<SwagBossPattern>> configs)
     {
-        foreach (List<SwagBossPattern> arr in configs.Values)
+        foreach (List<SwagBossPattern> patterns in configs.Values)
         {
-            Shuffle(arr);
+            Shuffle(patterns);
         }
     }
 

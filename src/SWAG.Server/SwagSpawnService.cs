@@ -502,11 +502,8 @@ public class SwagSpawnService
                     if (!IsCustomBossEnabled(bossConfigRoot, customBossType))
                         continue;
 
-                    if (IsCustomBossEnabled(bossConfigRoot, customBossType)
-                            && GetCustomBossSpawnChance(bossConfigRoot, customBossType, mapKey) == 0)
-                    {
+                    if (GetCustomBossSpawnChance(bossConfigRoot, customBossType, mapKey) == 0)
                         continue;
-                    }
 
                     AddSpawnConfig(customBossesToSpawn, mapKey, pattern);
                 }
